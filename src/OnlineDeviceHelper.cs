@@ -100,7 +100,7 @@ namespace _3S.ElreVia.DeviceReader
                         try
                         {
                             IOnlineDevice21 device = APEnvironment.OnlineMgr.GetOnlineDevice(guid) as IOnlineDevice21;
-                            if (device.GetDeviceAddressInUse().Equals(iTargetDescription2))
+                            if (device.GetDeviceAddressInUse().Equals(iTargetDescription2.Address))
                             {
                                 iOnlineDevice21 = device;
                                 break;
