@@ -141,6 +141,10 @@ namespace _3S.ElreVia.DeviceReader
                 Application.DoEvents();
                 APEnvironment.MessageStorage.AddMessage(DeviceReaderMessageCategory.Singleton, new DeviceReaderMessage(Severity.Error, ex.Message));
             }
+            finally
+            {
+                deviceReaderF.Dispose();
+            }
         }
 
         #endregion

@@ -170,11 +170,12 @@ namespace _3S.ElreVia.DeviceReader
             }
             AuthFile.WriteAllText(filePathProductCodesIn, productCodesInStringBuilder.ToString());
 
+            Process pProcess = null;
             try
             {
                 string elreviaExe = System.IO.Path.Combine(ComponentManager.Singleton.CommonFolder, "ELREVIA.exe");
 
-                Process pProcess = new System.Diagnostics.Process();
+                pProcess = new System.Diagnostics.Process();
                 pProcess.StartInfo.FileName = "cmd.exe";
                 pProcess.StartInfo.UseShellExecute = false;
                 //hide window
@@ -273,6 +274,7 @@ namespace _3S.ElreVia.DeviceReader
             }
             finally
             {
+                pProcess?.Dispose();
                 // The folder and every file in it are removed whether the run succeeds or throws.
                 System.IO.Directory.Delete(workingDirectory, true);
             }
