@@ -57,17 +57,16 @@ namespace _3S.ElreVia.DeviceReader
         public IOnlineDevice21 GetOnlineDevice()
         {
             IOnlineDevice21 iOnlineDevice21 = null;
-            ISelectDeviceService2 iSelectDevice2 = null;
             // A custom selection service takes precedence; the standard one is used only when none
             // is provided.
-            iSelectDevice2 = GetCustomSelectDeviceProvider() as ISelectDeviceService2;
+            ISelectDeviceService2 iSelectDevice2 = GetCustomSelectDeviceProvider() as ISelectDeviceService2;
             if (iSelectDevice2 == null)
             {
                 iSelectDevice2 = APEnvironment.CreateSelectDeviceService();
             }
             ITargetDescription2 iTargetDescription2 = null;
             iSelectDevice2.Invoke(APEnvironment.FrameForm, out _stGateway, out iTargetDescription2, out _deviceIdent);
-            string readoutSerialNumber = iTargetDescription2 as ITargetDescription4 == null ? null : ((ITargetDescription4)iTargetDescription2).SerialNumber;
+            string readoutSerialNumber = (iTargetDescription2 as ITargetDescription4)?.SerialNumber;
 
             // When nothing at all is selected, return null without a message.
             if (_stGateway == null && iTargetDescription2 == null && _deviceIdent == null)
@@ -78,12 +77,12 @@ namespace _3S.ElreVia.DeviceReader
             // it has none.
             if (_deviceIdent == null)
             {
-                string errorstr4 = "-";
+                string addressText = "-";
                 if (iTargetDescription2.Address != null)
                 {
-                    errorstr4 = "[" + iTargetDescription2.Address.ToString() + "]";
+                    addressText = "[" + iTargetDescription2.Address.ToString() + "]";
                 }
-                APEnvironment.MessageService.Error(string.Format(Strings.SpecifiedDeviceNotFound, errorstr4), "LicenseManager_Error_NoDevice", new object[0]);
+                APEnvironment.MessageService.Error(string.Format(Strings.SpecifiedDeviceNotFound, addressText), "LicenseManager_Error_NoDevice", new object[0]);
                 return iOnlineDevice21;
             }
             if (APEnvironment.Engine.Projects.PrimaryProject != null)
