@@ -174,7 +174,7 @@ namespace _3S.ElreVia.DeviceReader
             {
                 string elreviaExe = System.IO.Path.Combine(ComponentManager.Singleton.CommonFolder, "ELREVIA.exe");
 
-                pProcess = new System.Diagnostics.Process();
+                pProcess = new Process();
                 pProcess.StartInfo.FileName = "cmd.exe";
                 pProcess.StartInfo.UseShellExecute = false;
                 //hide window
@@ -185,9 +185,9 @@ namespace _3S.ElreVia.DeviceReader
                 // executable path survive.
                 cmdOption.Append(" /C \"\"" + elreviaExe + "\"");
 
-                if (!string.IsNullOrEmpty(_3S.ElreVia.Core.Components.ComponentManager.Singleton.AdditionalRootFolder))
+                if (!string.IsNullOrEmpty(ComponentManager.Singleton.AdditionalRootFolder))
                 {
-                    cmdOption.Append(" --additionalfolder=\"" + StripQuotes(_3S.ElreVia.Core.Components.ComponentManager.Singleton.AdditionalRootFolder) + "\"");
+                    cmdOption.Append(" --additionalfolder=\"" + StripQuotes(ComponentManager.Singleton.AdditionalRootFolder) + "\"");
                 }
 
                 // Quotes are removed from embedded values so none can close its quoted argument

@@ -26,8 +26,7 @@ namespace _3S.ElreVia.DeviceReader
                 HttpWebRequest httpWebRequest = WebRequest.Create(PRODUCT_INFO_URL) as HttpWebRequest;
                 httpWebRequest.Timeout = REQUEST_TIMEOUT;
                 HttpWebResponse httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-                Encoding enc = Encoding.UTF8;
-                using (StreamReader reader = new StreamReader(httpResponse.GetResponseStream(), enc))
+                using (StreamReader reader = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8))
                 {
                     _productInfoFromServer = reader.ReadToEnd();
                 }
